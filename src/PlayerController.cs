@@ -240,6 +240,7 @@ public class PlayerController : MonoBehaviour {
         UpdateBullet();
         // This loads the total carried over from the previous level, or 0 if none was saved.
         score = PlayerPrefs.GetInt("TOTAL_SCORE" + Level.ToString(), 0);
+        GameObject.Find("Score").GetComponentInChildren<Text>().text = score.ToString();
         totalTime = 0;
         startTime = Time.timeSinceLevelLoad;
         // Removes any banner left over from the previous screen and requests an ad in advance.
@@ -536,8 +537,8 @@ public class PlayerController : MonoBehaviour {
         if (state<PlayerState.Dead || state == PlayerState.WaitNew)
         {
             totalTime += Time.timeSinceLevelLoad - startTime;
-            startTime = Time.timeSinceLevelLoad;
         }
+        startTime = Time.timeSinceLevelLoad;
         if (state == PlayerState.Idle || state == PlayerState.Walking)
         {
             if (isLanded)

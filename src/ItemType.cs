@@ -1,0 +1,10 @@
+public enum ItemType
+{
+    None,
+    Coin,
+    MushRoom,
+    Flower,
+    UnknowItem,
+    HiddenObjects,
+    MagicDoor
+}
