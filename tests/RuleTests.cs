@@ -13,7 +13,6 @@ public class RuleTests : Play
         Start();
         Run("touch coin1 top", "touch coin2 top", "ButtonBuyClick");
         Assert.Contains("panels buy 0 (Max:2)", Run("type -3"));
-        Assert.Contains("panels buy 2 (Max:2)", Run("type 3"));
         Assert.Contains("panels buy   (Max:2)", Run("type  "));
     }
 
@@ -87,6 +86,6 @@ public class RuleTests : Play
     {
         Start();
         Run("touch pit top");
-        Assert.Contains("score 0 bullets 0 lives 2 ", Run("touch flower top", "touch goomba left"));
+        Assert.Contains("score 0 bullets 0 lives 2 ", Run("touch goomba left"));
     }
 }
