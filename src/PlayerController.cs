@@ -295,11 +295,16 @@ public class PlayerController : MonoBehaviour {
     public void ButtonMenuClick()
     {
         ShowAd();
+        // The scene load ends ShowAd's delayed show, so the ad is shown at once.
+        StartApp.StartAppWrapper.showAd();
+        StartApp.StartAppWrapper.loadAd();
         Application.LoadLevel("MainMenu");
     }
     public void ButtonLevelClick()
     {
         ShowAd();
+        StartApp.StartAppWrapper.showAd();
+        StartApp.StartAppWrapper.loadAd();
         Application.LoadLevel("LevelSelect");
     }
     public void ButtonResumeClick()
@@ -346,12 +351,14 @@ public class PlayerController : MonoBehaviour {
     }
     public void TextBuyChange(string st)
     {
-        // An input that is empty or only whitespace is left as it is. Otherwise the amount is
-        // capped at what the score can afford and raised to 0 if negative, and the corrected text
-        // is written back to the field.
+        // An input that is empty, only whitespace or not an int (a lone minus sign) is left as it
+        // is. Otherwise the amount is capped at what the score can afford and raised to 0 if
+        // negative, and the corrected text is written back to the field.
         if (st.Trim().Length>0)
         {
-            int bullet = int.Parse(st);
+            int bullet;
+            if (!int.TryParse(st, out bullet))
+                return;
             if (Exchange(bullet) > score)
             {
                 bullet = ReExchange(score);
@@ -378,8 +385,10 @@ public class PlayerController : MonoBehaviour {
     public void ButtonCommitBuyClick()
     {
         string text = buyPanel.transform.FindChild("InputField").GetComponent<InputField>().text;
-        int bullet = int.Parse(text);
-        // Zero, negative or unaffordable amounts are ignored, and the buy panel stays open.
+        int bullet;
+        int.TryParse(text, out bullet);
+        // Zero, negative, unaffordable or unreadable amounts are ignored, and the buy panel stays
+        // open.
         if (Exchange(bullet) > score || bullet<=0)
             return;
         ButtonCloseBuyClick();
@@ -454,7 +463,7 @@ public class PlayerController : MonoBehaviour {
     }
     public void ButtonJump()
     {
-        if (state != PlayerState.Jumping)
+        if (state != PlayerState.Jumping && state < PlayerState.Dead)
         {
             // Unparenting comes first so the jump force acts in world space and not relative to an
             // anchor.

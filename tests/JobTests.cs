@@ -34,7 +34,8 @@ public class JobTests : Play
     public void JumpOnlyFromTheGround()
     {
         Start();
-        Assert.Contains("Jumping at (0, 1.1) speed 0 parent - | score 0 bullets 0 lives 3 | panels - | sound jump", Run("key Space"));
+        Assert.Contains("Pause at (0, 1) ", Run("ButtonPauseClick", "ButtonJump", "wait 0.02"));
+        Assert.Contains("Jumping at (0, 1.1) speed 0 parent - | score 0 bullets 0 lives 3 | panels - | sound jump", Run("ButtonResumeClick", "key Space"));
         Assert.Contains("Jumping at (0, 1.1)", Run("ButtonJump"));
         Assert.Contains("Walking at (0, 1.1)", Run("touch ground top"));
         Assert.Contains("Jumping at (0, 1.2)", Run("ButtonJump"));
@@ -178,6 +179,6 @@ public class JobTests : Play
         Run("ButtonPauseClick", "ButtonResumeClick", "ButtonBuyClick", "ButtonCloseBuyClick", "touch flag left");
         Assert.Equal("ad: show; ad: load; ad: remove banner; ad: load; ad: show; ad: load; ad: remove banner; ad: load; ad: load; ad: add banner; ", Ads());
         Run("ButtonResetGameClick", "ButtonLevelClick");
-        Assert.Equal("ad: remove banner; ad: load; ad: remove banner; ad: load; ad: add banner; ", Ads());
+        Assert.Equal("ad: remove banner; ad: load; ad: remove banner; ad: load; ad: add banner; ad: show; ad: load; ", Ads());
     }
 }
