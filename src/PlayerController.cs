@@ -202,10 +202,10 @@ public class PlayerController : MonoBehaviour {
         audioPlayer = Camera.main.GetComponents<AudioSource>()[1];
         musicPlayer = Camera.main.GetComponents<AudioSource>()[0];
         // A stored 1, or no stored value, means on.
-        bool isMusic = PlayerPrefs.GetInt("MUSIC", 1) == 1;
-        musicPlayer.mute = !isMusic;
-        isMusic = PlayerPrefs.GetInt("SOUND", 1) == 1;
-        audioPlayer.mute = !isMusic;
+        bool isOn = PlayerPrefs.GetInt("MUSIC", 1) == 1;
+        musicPlayer.mute = !isOn;
+        isOn = PlayerPrefs.GetInt("SOUND", 1) == 1;
+        audioPlayer.mute = !isOn;
         foreach (AudioClip ac in Sounds)
         {
             // Clips are keyed by their lowercased name. Two clips whose names differ only in case
@@ -256,12 +256,12 @@ public class PlayerController : MonoBehaviour {
             pnlSetting.transform.GetChild(0).transform.GetChild(0).gameObject.SetActive(musicPlayer.mute);
         }
     }
-    public void ToogleMute(bool isSoundEffect)
+    public void ToogleMute(bool isMusicSetting)
     {
         // true toggles the music setting and false toggles the sound-effect setting. The indicator
         // under settings child 0 belongs to music, child 1 to sound, and it is active while that
         // channel is muted.
-        if (isSoundEffect)
+        if (isMusicSetting)
         {
             bool isMusic = PlayerPrefs.GetInt("MUSIC", 1) == 1;
             isMusic = !isMusic;
