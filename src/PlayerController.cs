@@ -175,14 +175,14 @@ public class PlayerController : MonoBehaviour {
         // Start reads the score back with "TOTAL_SCORE" + Level, so the next level starts with
         // this level's score. The default of float.MaxValue makes the first finish always count as
         // the best.
-        float BTime = PlayerPrefs.GetFloat("Level" + Application.loadedLevel.ToString() + "BEST",float.MaxValue);
-        if (totalTime < BTime)
+        float bestTime = PlayerPrefs.GetFloat("Level" + Application.loadedLevel.ToString() + "BEST",float.MaxValue);
+        if (totalTime < bestTime)
         {
             PlayerPrefs.SetFloat("Level" + Application.loadedLevel.ToString() + "BEST", totalTime);
-            BTime = totalTime;
+            bestTime = totalTime;
         }
         PlayerPrefs.SetInt("TOTAL_SCORE" + (Level + 1).ToString(), score);
-        labels.FindChild("BestTimeLabel").GetComponent<Text>().text = Mathf.Round(BTime).ToString();
+        labels.FindChild("BestTimeLabel").GetComponent<Text>().text = Mathf.Round(bestTime).ToString();
         topBarAnimator.SetTrigger("Collapse");
         state = PlayerState.Win;
         animator.SetInteger("State", (int)PlayerState.Idle);
